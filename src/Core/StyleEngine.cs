@@ -496,7 +496,7 @@ namespace Stylemeter.Core
             // multiplier. Example: Points 10, thread 0.8, height 1.5, boss 1.2 and multiplier 1
             // give 14.4.
             if (!Settings.IsEnabled(bonus.Name)) return;
-            var thread = bonus.Scaling == Scaling.Thread ? s.Thread : 1f;
+            var thread = bonus.Scaling == Scaling.Action ? s.Thread : 1f;
             var height = bonus.Scaling == Scaling.Flat ? 1 : s.Height;
             var boss = bonus.Scaling == Scaling.Flat ? 1 : s.Boss;
             // Silent bonuses are scaled by SilentScale and kept off the feed. They still reach the

@@ -1,0 +1,47 @@
+// Stand-in for the game's enemy parts the mod reads: the hero-damaging attack, movers and their facing, black thread, death effects and journal records.
+using System.Runtime.CompilerServices;
+using GlobalEnums;
+using UnityEngine;
+
+public class DamageHero : MonoBehaviour {
+    public int damageDealt = 1;
+    public HazardType hazardType = HazardType.ENEMY;
+    public int clashes;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void NailClash(string colliderTag) {
+        // Stands in for the game: the needle meets the attack.
+        if (colliderTag == "Nail Attack") clashes++;
+    }
+}
+
+public class Walker : MonoBehaviour {
+    float rightScale = 1f;
+}
+
+public class WalkerV2 : MonoBehaviour {
+    public float RightDirection = 1f;
+}
+
+public class Climber : MonoBehaviour {
+    public bool IsFacingRight;
+}
+
+public class Crawler : MonoBehaviour {
+    bool spriteFacesRight;
+}
+
+public class BlackThreadState : MonoBehaviour {
+    public bool IsBlackThreaded;
+}
+
+public class EnemyDeathEffects : MonoBehaviour {
+    // Set by reflection; its name is the enemy's species.
+    EnemyJournalRecord journalRecord;
+}
+
+public class EnemyJournalRecord : UnityEngine.Object {
+    public EnemyJournalRecord() { }
+
+    public EnemyJournalRecord(string name) { this.name = name; }
+}

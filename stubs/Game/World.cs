@@ -1,0 +1,62 @@
+// Stand-in for the game's world parts the mod hooks or reads: arenas, game events, tinks, the needle's element, song, HUD visibility, slashes and the hurtbox.
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class BattleScene : MonoBehaviour {
+    public bool battleStarted, battleCompleted;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void StartBattle() {
+        battleStarted = true;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void BattleCompleted() {
+        battleCompleted = true;
+    }
+}
+
+public static class EventRegister {
+    public static string LastEvent;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public static void SendEvent(string eventName, GameObject target) {
+        LastEvent = eventName;
+    }
+}
+
+public class TinkEffect : MonoBehaviour {
+    public int tinks;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Hit(HitInstance damageInstance) {
+        // Stands in for the game: the hit glances off.
+        tinks++;
+    }
+}
+
+public class HeroNailImbuement : MonoBehaviour {
+    public NailElements CurrentElement { get; private set; }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetElement(NailElements element) {
+        CurrentElement = element;
+    }
+}
+
+public static class HeroPerformanceRegion {
+    // A Needolin song is playing.
+    public static bool IsPerforming;
+}
+
+public static class HudCanvas {
+    public static bool IsVisible = true;
+}
+
+public static class HudGlobalHide {
+    public static bool IsHidden;
+}
+
+public class NailSlash : MonoBehaviour { }
+
+public class HeroBox : MonoBehaviour { }

@@ -1,0 +1,6 @@
+// Stand-in for Unity's UIBehaviour (UnityEngine.EventSystems): the base of the UI components.
+namespace UnityEngine.EventSystems;
+
+public abstract class UIBehaviour : MonoBehaviour {
+    public virtual bool IsActive() => isActiveAndEnabled;
+}
