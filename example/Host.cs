@@ -81,8 +81,25 @@ public static class Host {
         var attack = Child(go.transform, "Attack");
         attack.AddComponent<DamageHero>();
         attack.AddComponent<BoxCollider2D>().size = Vector2.one;
+        // Its behaviour (states for `state`: Idle, Stun, Sing, Bind, a channel into Heal, which adds hp), and the
+        // stun control that makes it stunnable.
+        var control = go.AddComponent<PlayMakerFSM>();
+        control.FsmName = "Control";
+        control.FsmStates = new[] {
+            new FsmState { Name = "Idle" }, new FsmState { Name = "Stun" }, new FsmState { Name = "Sing" },
+            new FsmState { Name = "Bind", Transitions = new[] { new FsmTransition { ToState = "Heal" } } },
+            new FsmState { Name = "Heal", Actions = new FsmStateAction[] { new AddHP { amount = 10 } } },
+        };
+        control.SetState("Idle");
+        var stun = go.AddComponent<PlayMakerFSM>();
+        stun.FsmName = "Stun Control";
+        AccessTools.Field(typeof(HealthManager), "stunControlFsm").SetValue(hm, stun);
         return Enemies[id] = hm;
     }
+
+    // The enemy's behaviour enters a state.
+    public static void State(HealthManager enemy, string state) =>
+        System.Array.Find(enemy.GetComponents<PlayMakerFSM>(), f => f.FsmName == "Control").SetState(state);
 
     public static DamageHero AttackOf(HealthManager enemy) => enemy.GetComponentInChildren<DamageHero>(true);
 

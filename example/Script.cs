@@ -10,6 +10,7 @@ using GlobalEnums;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Example;
@@ -45,6 +46,7 @@ public static class Script {
                     Option(w, "at=") is { } at ? new Vector2(Number(at.Split(',')[0]), Number(at.Split(',')[1])) : new Vector2(2f, 0f));
                 break;
             case "title": Host.Title(Enemy(w[1]), w[2]); break;
+            case "state": Host.State(Enemy(w[1]), w[2]); break;
             case "hit": {
                 var hit = Host.HeroHit(w[2], int.Parse(w[3]));
                 hit.CriticalHit = w.Contains("crit");
@@ -131,11 +133,15 @@ public static class Script {
     static string Option(string[] words, string prefix) => words.FirstOrDefault(x => x.StartsWith(prefix))?[prefix.Length..];
 
     static HealthManager Enemy(string id) =>
-        Host.Enemies.TryGetValue(id, out var hm) ? hm : throw new ArgumentException("no enemy " + id);
+        Host.Enemies.TryGetValue(id, out var hm) && hm ? hm : throw new ArgumentException("no enemy " + id);
 
-    static GameObject Named(string name) =>
-        Resources.FindObjectsOfTypeAll<GameObject>().FirstOrDefault(go => go.name == name && go.activeInHierarchy)
-        ?? throw new ArgumentException("nothing on screen named " + name);
+    // An object on screen by its name, else the selectable whose text reads so (the panel's rows share names).
+    static GameObject Named(string name) {
+        var shown = Resources.FindObjectsOfTypeAll<GameObject>().Where(go => go.activeInHierarchy).ToList();
+        return shown.FirstOrDefault(go => go.name == name)
+            ?? shown.FirstOrDefault(go => go.GetComponent<Selectable>() && go.GetComponentsInChildren<Text>().Any(t => t.text == name))
+            ?? throw new ArgumentException("nothing on screen named " + name);
+    }
 
     // A config manager's edit: the line in the file changes, then the file is applied.
     static void Config(string section, string key, string value) {
@@ -169,7 +175,17 @@ public static class Script {
 
     static void Call(object target, string method, string[] args) {
         var type = target as Type ?? target.GetType();
-        var info = type.GetMethods(Any).First(m => m.Name == method && m.GetParameters().Length == args.Length);
+        var info = type.GetMethods(Any).FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
+        if (info == null && args.Length == 0) {
+            // No such method: a field or property by that name is read and printed.
+            var owner = target is Type ? null : target;
+            var field = type.GetField(method, Any);
+            var property = field == null ? type.GetProperty(method, Any) : null;
+            if (field == null && property == null) throw new ArgumentException($"no member {method} on {type.Name}");
+            Console.WriteLine($"{method} = {(field != null ? field.GetValue(owner) : property.GetValue(owner))}");
+            return;
+        }
+        if (info == null) throw new ArgumentException($"no method {method} on {type.Name}");
         var values = info.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
         var result = info.Invoke(target is Type ? null : target, values);
         if (info.ReturnType != typeof(void)) Console.WriteLine($"{method} -> {result}");
@@ -189,6 +205,7 @@ public static class Script {
         else {
             value = field != null ? field.GetValue(owner) : property.GetValue(owner);
             Set(value, path[(dot + 1)..], text);
+            if (!memberType.IsValueType) return;
         }
         if (field != null) field.SetValue(owner, value);
         else property.SetValue(owner, value);
@@ -198,6 +215,9 @@ public static class Script {
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(string)) return text;
         if (Host.Enemies.TryGetValue(text, out var hm) && type.IsInstanceOfType(hm)) return hm;
+        // An enemy's part by its id (its attack for a DamageHero), or a named object's part.
+        if (typeof(Component).IsAssignableFrom(type))
+            return (hm ? hm.gameObject : Named(text)).GetComponentsInChildren<Component>(true).FirstOrDefault(type.IsInstanceOfType);
         if (typeof(ToolItem).IsAssignableFrom(type)) return ToolItemManager.GetToolByName(text);
         if (typeof(GameObject).IsAssignableFrom(type)) return Named(text);
         return Convert.ChangeType(text, type, Invariant);

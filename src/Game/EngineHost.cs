@@ -607,7 +607,7 @@ internal static class EngineHost
         }
 
         On(() => Engine!.OnHeroDamaged(Time.time,
-            hazard == GlobalEnums.HazardType.NON_HAZARD, hazard == GlobalEnums.HazardType.SPIKES));
+            hazard == GlobalEnums.HazardType.NON_HAZARD, hazard == GlobalEnums.HazardType.EXPLOSION));
     }
 
     public static void PogoBounce()

@@ -67,10 +67,11 @@ public class HealthManager : MonoBehaviour {
         Lower(hitInstance.DamageDealt, hitInstance.Direction, hitInstance.AttackType, hitInstance.NailElement, hitInstance.Source);
     }
 
-    // Stands in for the game: hp never drops below zero, and at zero Die is called from inside the damaging call.
+    // Stands in for the game: an overkill takes hp below zero (the mod reads the whole damage from it), and at zero
+    // or below Die is called from inside the damaging call.
     void Lower(int damage, float? direction, AttackTypes attackType, NailElements nailElement, GameObject source) {
         begun = true;
-        current = Math.Max(0, current - Math.Max(0, damage));
+        current -= Math.Max(0, damage);
         if (current <= 0) Die(direction, attackType, nailElement, source, false, 1f, false, false);
     }
 
