@@ -128,9 +128,5 @@ public static class Host {
         return hit;
     }
 
-    public static HazardType Hazard(string name) => name switch {
-        "spikes" => HazardType.SPIKES,
-        "none" => HazardType.NON_HAZARD,
-        _ => HazardType.ENEMY,
-    };
+    public static HazardType Hazard(string name) => name == null ? HazardType.ENEMY : System.Enum.Parse<HazardType>(name, true);
 }

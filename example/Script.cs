@@ -56,7 +56,7 @@ public static class Script {
                 break;
             }
             case "hurt":
-                hero.TakeDamage(Host.AttackOf(Enemy(w[1])).gameObject, w.Length > 2 ? int.Parse(w[2]) : 1, Host.Hazard(Option(w, "hazard=")));
+                hero.TakeDamage(Host.AttackOf(Enemy(w[1])).gameObject, w.Length > 2 && int.TryParse(w[2], out var damage) ? damage : 1, Host.Hazard(Option(w, "hazard=")));
                 break;
             case "clash": Host.AttackOf(Enemy(w[1])).NailClash("Nail Attack"); break;
             case "parry":
