@@ -6,13 +6,10 @@ using UnityEngine;
 public class DamageHero : MonoBehaviour {
     public int damageDealt = 1;
     public HazardType hazardType = HazardType.ENEMY;
-    public int clashes;
 
+    // Stands in for the game: the needle meets the attack.
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void NailClash(string colliderTag) {
-        // Stands in for the game: the needle meets the attack.
-        if (colliderTag == "Nail Attack") clashes++;
-    }
+    public void NailClash(string colliderTag) { }
 }
 
 public class Walker : MonoBehaviour {
@@ -41,7 +38,5 @@ public class EnemyDeathEffects : MonoBehaviour {
 }
 
 public class EnemyJournalRecord : UnityEngine.Object {
-    public EnemyJournalRecord() { }
-
     public EnemyJournalRecord(string name) { this.name = name; }
 }

@@ -24,19 +24,10 @@ public class GameManager : MonoBehaviour {
         const int size = 256, cell = 16;
         var atlas = new Texture2D(size, size, TextureFormat.Alpha8, false) { name = name + " Atlas" };
         var material = new Material(Shader.Find("TextMeshPro/Distance Field")) { name = name + " Material" };
-        material.SetTexture("_MainTex", atlas);
-        material.SetFloat("_TextureWidth", size);
-        material.SetFloat("_TextureHeight", size);
         var font = new TMP_FontAsset { name = name, atlas = atlas, material = material };
-        font.fontInfo = new FaceInfo {
-            Name = name, PointSize = cell, LineHeight = cell * 1.2f, Ascender = cell * 0.8f,
-            AtlasWidth = size, AtlasHeight = size,
-        };
+        font.fontInfo = new FaceInfo { PointSize = cell, AtlasWidth = size, AtlasHeight = size };
         for (int i = 0; i < letters.Length; i++) {
-            font.glyphInfoList.Add(new TMP_Glyph {
-                id = letters[i], x = i % cell * cell, y = i / cell * cell, width = cell - 2, height = cell,
-                xOffset = 0, yOffset = cell * 0.8f, xAdvance = cell - 2, scale = 1,
-            });
+            font.glyphInfoList.Add(new TMP_Glyph { id = letters[i], x = i % cell * cell, y = i / cell * cell, xAdvance = cell - 2 });
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class HealthManager : MonoBehaviour {
-    public enum EnemySize { Small, Medium, Large }
+    public enum EnemySize { Small, Large }
 
     public bool IsInvincible;
     // 0: guarded on every side; n: guarded only against hits travelling in cardinal n - 1 (1 right, 2 up, 3 left, 4 down).

@@ -26,7 +26,6 @@ public class HeroController : MonoBehaviour {
     public bool bellBindActive;
     // Set by SilkTaunted, used up by SilkTauntEffectConsume.
     public bool silkTauntReady;
-    public DamageInfo lastDamage;
 
     // Read by the mod by name (set them by reflection).
     ToolItem willThrowTool;
@@ -74,9 +73,7 @@ public class HeroController : MonoBehaviour {
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void SendHeroDamagedEvent(DamageInfo damageInfo) {
-        lastDamage = damageInfo;
-    }
+    public void SendHeroDamagedEvent(DamageInfo damageInfo) { }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool WillDoBellBindHit(bool sendEvent) => bellBindActive;

@@ -7,10 +7,10 @@ public enum AttackTypes { Nail, Generic, SpellSmall, Acid, Lava, HotSpring, Spik
 public enum NailElements { None, Fire, Poison }
 
 [Flags]
-public enum SpecialTypes { None = 0, Acid = 1, Lava = 2, Piercer = 4 }
+public enum SpecialTypes { Acid = 1, Lava = 2, Piercer = 4 }
 
 [Flags]
-public enum DamageFlags { None = 0, Shredding = 1, Spearing = 2, Searing = 4 }
+public enum DamageFlags { Shredding = 1, Spearing = 2, Searing = 4 }
 
 // Filled by whoever strikes; Direction is in degrees (0 travels right, 90 up, 180 left, 270 down).
 public struct HitInstance {

@@ -3,18 +3,11 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class ToolRing : MonoBehaviour {
-    public int bounces;
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void OnEnable() { }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnEnable() {
-        // Stands in for the game: a ring thrown anew has bounced off nothing yet.
-        bounces = 0;
-    }
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnCollisionEnter2D(Collision2D collision) {
-        bounces++;
-    }
+    public void OnCollisionEnter2D(Collision2D collision) { }
 }
 
 public class ToolBoomerang : MonoBehaviour {

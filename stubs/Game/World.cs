@@ -3,36 +3,22 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class BattleScene : MonoBehaviour {
-    public bool battleStarted, battleCompleted;
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void StartBattle() { }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void StartBattle() {
-        battleStarted = true;
-    }
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    public void BattleCompleted() {
-        battleCompleted = true;
-    }
+    public void BattleCompleted() { }
 }
 
 public static class EventRegister {
-    public static string LastEvent;
-
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static void SendEvent(string eventName, GameObject target) {
-        LastEvent = eventName;
-    }
+    public static void SendEvent(string eventName, GameObject target) { }
 }
 
 public class TinkEffect : MonoBehaviour {
-    public int tinks;
-
+    // Stands in for the game: the hit glances off.
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Hit(HitInstance damageInstance) {
-        // Stands in for the game: the hit glances off.
-        tinks++;
-    }
+    public void Hit(HitInstance damageInstance) { }
 }
 
 public class HeroNailImbuement : MonoBehaviour {

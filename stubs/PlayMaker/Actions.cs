@@ -12,22 +12,11 @@ public class AddHP : FsmStateAction {
     }
 }
 
-public class SetHP : FsmStateAction {
-    public int hp = 1;
-
-    public override void OnEnter() {
-        var hm = Owner ? Owner.GetComponentInParent<HealthManager>() : null;
-        if (hm) hm.hp = hp;
-    }
-}
+public class SetHP : FsmStateAction { }
 
 public class DisplayBossTitle : FsmStateAction {
     public FsmString bossTitle;
-    // The title last put on screen.
-    public static string Shown;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void OnEnter() {
-        Shown = bossTitle?.Value;
-    }
+    public override void OnEnter() { }
 }

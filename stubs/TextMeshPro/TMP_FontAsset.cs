@@ -5,15 +5,14 @@ using UnityEngine;
 namespace TMProOld;
 
 public class FaceInfo {
-    public string Name;
-    public float PointSize, LineHeight, Ascender, AtlasWidth, AtlasHeight;
+    public float PointSize, AtlasWidth, AtlasHeight;
 
     internal FaceInfo Copy() => (FaceInfo)MemberwiseClone();
 }
 
 public class TMP_Glyph {
     public int id;
-    public float x, y, width, height, xOffset, yOffset, xAdvance, scale = 1f;
+    public float x, y, xAdvance;
 
     internal TMP_Glyph Copy() => (TMP_Glyph)MemberwiseClone();
 }

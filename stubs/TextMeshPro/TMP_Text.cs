@@ -63,7 +63,7 @@ public abstract class TMP_Text : MaskableGraphic {
         for (int i = 0; i < shown.Length; i++) {
             float advance = Advance(shown[i]);
             info.characterInfo[i] = new TMP_CharacterInfo {
-                character = shown[i], isVisible = !char.IsWhiteSpace(shown[i]), vertexIndex = 4 * i,
+                isVisible = !char.IsWhiteSpace(shown[i]), vertexIndex = 4 * i,
                 bottomLeft = new Vector3(x, -0.25f * fontSize, 0f), topRight = new Vector3(x + advance, 0.75f * fontSize, 0f)
             };
             colours[4 * i] = color * g.bottomLeft;

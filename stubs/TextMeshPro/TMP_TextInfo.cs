@@ -10,7 +10,6 @@ public class TMP_TextInfo {
 }
 
 public struct TMP_CharacterInfo {
-    public char character;
     public bool isVisible;
     public int vertexIndex;
     public Vector3 bottomLeft, topRight;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Canvas, CanvasGroup, Camera and RenderMode (UnityEngine, UI module): plain holders.
 namespace UnityEngine;
 
-public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+public enum RenderMode { ScreenSpaceOverlay }
 
 [RequireComponent(typeof(RectTransform))]
 public sealed class Canvas : Behaviour {

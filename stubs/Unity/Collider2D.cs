@@ -1,12 +1,10 @@
 // Stand-in for Unity's Collider2D, BoxCollider2D, Rigidbody2D (UnityEngine, 2D physics): plain holders, no simulation.
 namespace UnityEngine;
 
-public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+public enum RigidbodyType2D { Dynamic }
 
 public class Collider2D : Behaviour {
-    public bool isTrigger { get; set; }
-    public Vector2 offset { get; set; }
-    public virtual Bounds bounds => new(transform.TransformPoint(offset), Vector3.zero);
+    public virtual Bounds bounds => new(transform.position, Vector3.zero);
 }
 
 public class BoxCollider2D : Collider2D {
@@ -16,7 +14,7 @@ public class BoxCollider2D : Collider2D {
     public override Bounds bounds {
         get {
             Vector3 scale = transform.lossyScale;
-            return new Bounds(transform.TransformPoint(offset),
+            return new Bounds(transform.position,
                 new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), 0f));
         }
     }

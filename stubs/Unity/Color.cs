@@ -12,11 +12,6 @@ public struct Color : IEquatable<Color> {
     public static Color white => new(1f, 1f, 1f, 1f);
     public static Color black => new(0f, 0f, 0f, 1f);
     public static Color clear => new(0f, 0f, 0f, 0f);
-    public static Color red => new(1f, 0f, 0f, 1f);
-    public static Color green => new(0f, 1f, 0f, 1f);
-    public static Color blue => new(0f, 0f, 1f, 1f);
-    public static Color yellow => new(1f, 0.92156863f, 0.015686275f, 1f);
-    public static Color gray => new(0.5f, 0.5f, 0.5f, 1f);
 
     public static Color Lerp(Color a, Color b, float t) {
         t = Mathf.Clamp01(t);
@@ -24,10 +19,8 @@ public struct Color : IEquatable<Color> {
     }
 
     public static Color operator +(Color a, Color b) => new(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-    public static Color operator -(Color a, Color b) => new(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
     public static Color operator *(Color a, Color b) => new(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
     public static Color operator *(Color a, float f) => new(a.r * f, a.g * f, a.b * f, a.a * f);
-    public static Color operator *(float f, Color a) => a * f;
     public static Color operator /(Color a, float f) => new(a.r / f, a.g / f, a.b / f, a.a / f);
     public static bool operator ==(Color x, Color y) {
         float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
@@ -38,7 +31,6 @@ public struct Color : IEquatable<Color> {
     public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
     public override bool Equals(object other) => other is Color c && Equals(c);
     public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-    public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 }
 
 public struct Color32 {
@@ -49,5 +41,4 @@ public struct Color32 {
     static byte Byte(float f) => (byte)MathF.Round(Mathf.Clamp01(f) * 255f);
     public static implicit operator Color(Color32 c) => new(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     public static implicit operator Color32(Color c) => new(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a));
-    public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
 }

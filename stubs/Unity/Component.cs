@@ -10,18 +10,13 @@ public class Component : Object {
         get => gameObject is null ? base.name : gameObject.name;
         set { if (gameObject is null) base.name = value; else gameObject.name = value; }
     }
-    public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-    public bool CompareTag(string tag) => gameObject.tag == tag;
 
     public T GetComponent<T>() => gameObject.GetComponent<T>();
-    public Component GetComponent(Type type) => gameObject.GetComponent(type);
     public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-    public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
     public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-    public T GetComponentInParent<T>(bool includeInactive) => gameObject.GetComponentInParent<T>(includeInactive);
 
     internal override void DestroyNow() {
         if (wasDestroyed) return;
@@ -39,8 +34,4 @@ public class Component : Object {
 public sealed class RequireComponent : Attribute {
     internal readonly Type[] types;
     public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-    public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
-    public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) {
-        types = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
-    }
 }

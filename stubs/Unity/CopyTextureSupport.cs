@@ -4,4 +4,4 @@ using System;
 namespace UnityEngine.Rendering;
 
 [Flags]
-public enum CopyTextureSupport { None = 0, Basic = 1, Copy3D = 2, DifferentTypes = 4, TextureToRT = 8, RTToTexture = 16 }
+public enum CopyTextureSupport { None = 0, Basic = 1 }

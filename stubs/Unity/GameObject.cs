@@ -9,8 +9,6 @@ public sealed class GameObject : Object {
     internal readonly List<Component> components = new();
     internal bool keepOnLoad;
 
-    public GameObject() : this("New Game Object") { }
-
     public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
     public GameObject(string name, params Type[] components) : this(name, true) {
@@ -24,12 +22,9 @@ public sealed class GameObject : Object {
     internal GameObject(string name, bool bare) { this.name = name; }
 
     public Transform transform { get; internal set; }
-    public GameObject gameObject => this;
     public int layer { get; set; }
-    public string tag { get; set; } = "Untagged";
     public bool activeSelf { get; internal set; } = true;
     public bool activeInHierarchy => activeSelf && (transform.parentT is null || transform.parentT.gameObject.activeInHierarchy);
-    public bool CompareTag(string tag) => this.tag == tag;
 
     void SetTransform(Transform t) {
         t.gameObject = this;
@@ -116,11 +111,9 @@ public sealed class GameObject : Object {
         }
     }
 
-    public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-    public T GetComponentInParent<T>(bool includeInactive) {
+    public T GetComponentInParent<T>() {
         for (var t = transform; t is not null; t = t.parentT)
-            if (includeInactive || t.gameObject.activeInHierarchy)
+            if (t.gameObject.activeInHierarchy)
                 if (t.gameObject.GetComponent<T>() is T found) return found;
         return default;
     }

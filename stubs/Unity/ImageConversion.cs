@@ -25,8 +25,6 @@ public static class ImageConversion {
         if (markNonReadable) tex.MarkNonReadable();
         return true;
     }
-
-    public static bool LoadImage(Texture2D tex, byte[] data) => LoadImage(tex, data, false);
 }
 
 public static class Graphics {

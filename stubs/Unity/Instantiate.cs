@@ -29,7 +29,7 @@ public partial class Object {
 
     // Each component copied field by field; children follow in sibling order.
     static GameObject CopyTree(GameObject from, Dictionary<Object, Object> map) {
-        var to = new GameObject(from.name, true) { layer = from.layer, tag = from.tag };
+        var to = new GameObject(from.name, true) { layer = from.layer };
         to.activeSelf = from.activeSelf;
         map[from] = to;
         foreach (var c in from.components) {

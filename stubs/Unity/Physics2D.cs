@@ -3,15 +3,13 @@ namespace UnityEngine;
 
 public struct ContactFilter2D {
     public bool useLayerMask { get; set; }
-    public int layerMask { get; set; }
     public bool useTriggers { get; set; }
 }
 
 public struct ContactPoint2D {
-    public ContactPoint2D(Vector2 normal, Vector2 point = default) { this.normal = normal; this.point = point; }
+    public ContactPoint2D(Vector2 normal) { this.normal = normal; }
 
     public Vector2 normal { get; }
-    public Vector2 point { get; }
 }
 
 public class Collision2D {
@@ -23,21 +21,18 @@ public class Collision2D {
     }
 
     public GameObject gameObject { get; }
-    public Transform transform => gameObject.transform;
-    public Collider2D collider => gameObject.GetComponent<Collider2D>();
     public int contactCount => contacts.Length;
     public ContactPoint2D GetContact(int index) => contacts[index];
 }
 
 public static class Physics2D {
-    // Live enabled colliders on active objects whose bounds overlap the box (axis-aligned; angle ignored).
+    // Live enabled colliders on active objects whose bounds overlap the box (axis-aligned; angle and filter ignored).
     public static int OverlapBox(Vector2 point, Vector2 size, float angle, ContactFilter2D contactFilter, Collider2D[] results) {
         Vector2 min = point - size * 0.5f, max = point + size * 0.5f;
         int count = 0;
         foreach (var collider in Object.AllOfType<Collider2D>()) {
             if (count >= results.Length) break;
-            if (!collider.isActiveAndEnabled || (collider.isTrigger && !contactFilter.useTriggers)) continue;
-            if (contactFilter.useLayerMask && (contactFilter.layerMask & (1 << collider.gameObject.layer)) == 0) continue;
+            if (!collider.isActiveAndEnabled) continue;
             Bounds b = collider.bounds;
             if (b.min.x <= max.x && b.max.x >= min.x && b.min.y <= max.y && b.max.y >= min.y) results[count++] = collider;
         }

@@ -20,17 +20,6 @@ public struct Quaternion {
         return Axis(y, 1) * Axis(x, 0) * Axis(z, 2);
     }
 
-    // Degrees in [0, 360) for the same Z-X-Y order.
-    public Vector3 eulerAngles {
-        get {
-            float ex = MathF.Asin(Math.Clamp(2f * (w * x - y * z), -1f, 1f));
-            float ey = MathF.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-            float ez = MathF.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-            static float Deg(float r) { float d = r * Mathf.Rad2Deg % 360f; return d < 0f ? d + 360f : d; }
-            return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-        }
-    }
-
     public static Quaternion Inverse(Quaternion q) {
         float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
         return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : q;
@@ -47,6 +36,4 @@ public struct Quaternion {
         Vector3 t = 2f * Vector3.Cross(u, v);
         return v + q.w * t + Vector3.Cross(u, t);
     }
-
-    public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
 }

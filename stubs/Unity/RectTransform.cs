@@ -64,9 +64,4 @@ public static class RectTransformUtility {
         localPoint = rect.InverseTransformPoint(screenPoint);
         return true;
     }
-
-    public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) {
-        ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local);
-        return rect.rect.Contains(local);
-    }
 }

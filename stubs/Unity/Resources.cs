@@ -18,6 +18,5 @@ public static class Resources {
 }
 
 public static class SystemInfo {
-    public static CopyTextureSupport copyTextureSupport =>
-        CopyTextureSupport.Basic | CopyTextureSupport.Copy3D | CopyTextureSupport.DifferentTypes;
+    public static CopyTextureSupport copyTextureSupport => CopyTextureSupport.Basic;
 }

@@ -4,19 +4,15 @@ using UnityEngine.Events;
 namespace UnityEngine.SceneManagement;
 
 public struct Scene {
-    internal Scene(string name, int handle) { this.name = name; this.handle = handle; }
+    internal Scene(string name) { this.name = name; }
 
     public string name { get; }
-    public int handle { get; }
-    public override string ToString() => name;
 }
 
 public static class SceneManager {
-    static Scene active = new("Start", 1);
+    static Scene active = new("Start");
 
     public static event UnityAction<Scene, Scene> activeSceneChanged;
-
-    public static Scene GetActiveScene() => active;
 
     // Roots kept by DontDestroyOnLoad or marked DontSave survive; the rest is destroyed at once.
     public static void LoadScene(string sceneName) {
@@ -26,7 +22,7 @@ public static class SceneManager {
             if (go && !go.keepOnLoad && (go.hideFlags & HideFlags.DontSave) == 0) Object.DestroyImmediate(go);
         }
         Scene old = active;
-        active = new Scene(sceneName, old.handle + 1);
+        active = new Scene(sceneName);
         activeSceneChanged?.Invoke(old, active);
     }
 }

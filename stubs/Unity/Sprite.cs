@@ -1,4 +1,4 @@
-// Stand-in for Unity's Sprite (UnityEngine): a texture region with pivot, border and pixels per unit.
+// Stand-in for Unity's Sprite (UnityEngine): a texture region.
 namespace UnityEngine;
 
 public enum SpriteMeshType { FullRect, Tight }
@@ -8,17 +8,12 @@ public sealed class Sprite : Object {
 
     public Texture2D texture { get; private set; }
     public Rect rect { get; private set; }
-    public Rect textureRect => rect;
-    // In pixels from the rect's bottom-left corner, as in Unity.
-    public Vector2 pivot { get; private set; }
-    public Vector4 border { get; private set; }
-    public float pixelsPerUnit { get; private set; }
 
     public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
         Create(texture, rect, pivot, pixelsPerUnit, 0u, SpriteMeshType.Tight, Vector4.zero);
 
     public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude,
         SpriteMeshType meshType, Vector4 border) => new Sprite {
-        texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), border = border, pixelsPerUnit = pixelsPerUnit,
+        texture = texture, rect = rect,
     };
 }

@@ -3,9 +3,9 @@ using System;
 
 namespace UnityEngine;
 
-public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-public enum FilterMode { Point, Bilinear, Trilinear }
+public enum TextureFormat { Alpha8 = 1, RGBA32 = 4 }
+public enum TextureWrapMode { Clamp }
+public enum FilterMode { Bilinear, Trilinear }
 
 public class Texture : Object {
     public int width { get; internal set; }
@@ -19,16 +19,12 @@ public sealed class Texture2D : Texture {
     // Kept even when not readable, so CopyTexture still works (the GPU copy).
     internal Color32[] pixels;
 
-    public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
     public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) {
         format = textureFormat;
-        mipmapCount = mipChain ? 1 + (int)Math.Log2(Math.Max(1, Math.Max(width, height))) : 1;
         Resize(width, height);
     }
 
     public TextureFormat format { get; internal set; }
-    public int mipmapCount { get; }
     public bool isReadable { get; private set; } = true;
 
     internal void Resize(int w, int h) {
@@ -41,19 +37,6 @@ public sealed class Texture2D : Texture {
         if (!isReadable)
             throw new UnityException($"Texture '{name}' is not readable, the texture memory can not be accessed from scripts. You can make the texture readable in the Texture Import Settings.");
     }
-
-    int Index(int x, int y) {
-        if (wrapMode == TextureWrapMode.Repeat) {
-            x = ((x % width) + width) % width;
-            y = ((y % height) + height) % height;
-        } else {
-            x = Math.Clamp(x, 0, width - 1);
-            y = Math.Clamp(y, 0, height - 1);
-        }
-        return y * width + x;
-    }
-
-    public Color GetPixel(int x, int y) { Readable(); return pixels[Index(x, y)]; }
 
     public void SetPixel(int x, int y, Color color) {
         Readable();
@@ -71,16 +54,11 @@ public sealed class Texture2D : Texture {
     // Alpha8 takes one byte a pixel (white with that alpha), RGBA32 four.
     public void LoadRawTextureData(byte[] data) {
         Readable();
-        int bytes = format == TextureFormat.Alpha8 ? 1 : format == TextureFormat.RGB24 ? 3 : 4;
+        int bytes = format == TextureFormat.Alpha8 ? 1 : 4;
         if (data.Length < pixels.Length * bytes) throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
         for (int i = 0; i < pixels.Length; i++) {
             int k = i * bytes;
-            pixels[i] = bytes switch {
-                1 => new Color32(255, 255, 255, data[k]),
-                3 => new Color32(data[k], data[k + 1], data[k + 2], 255),
-                _ => format == TextureFormat.ARGB32 ? new Color32(data[k + 1], data[k + 2], data[k + 3], data[k])
-                    : new Color32(data[k], data[k + 1], data[k + 2], data[k + 3]),
-            };
+            pixels[i] = bytes == 1 ? new Color32(255, 255, 255, data[k]) : new Color32(data[k], data[k + 1], data[k + 2], data[k + 3]);
         }
     }
 
@@ -92,10 +70,4 @@ public sealed class Texture2D : Texture {
     }
 
     internal void MarkNonReadable() => isReadable = false;
-
-    protected internal override Object CloneObject() {
-        var copy = (Texture2D)base.CloneObject();
-        copy.pixels = (Color32[])pixels.Clone();
-        return copy;
-    }
 }

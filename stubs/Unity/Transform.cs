@@ -16,13 +16,7 @@ public class Transform : Component, IEnumerable {
     public virtual Vector3 localPosition { get => localPos; set => localPos = value; }
     public Quaternion localRotation { get; set; } = Quaternion.identity;
     public Vector3 localScale { get; set; } = Vector3.one;
-    public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-
-    public Quaternion rotation {
-        get => parentT is null ? localRotation : parentT.rotation * localRotation;
-        set => localRotation = parentT is null ? value : Quaternion.Inverse(parentT.rotation) * value;
-    }
+    public Vector3 localEulerAngles { set => localRotation = Quaternion.Euler(value); }
 
     public Vector3 lossyScale => parentT is null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 
@@ -45,27 +39,17 @@ public class Transform : Component, IEnumerable {
     static Vector3 Divide(Vector3 a, Vector3 b) =>
         new(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
-    public Transform parent { get => parentT; set => SetParent(value, true); }
+    public Transform parent => parentT;
     public Transform root => parentT is null ? this : parentT.root;
-    public int childCount => children.Count;
-    public Transform GetChild(int index) => children[index];
     public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-    public void SetParent(Transform p) => SetParent(p, true);
-
+    // Local values are kept: every caller passes worldPositionStays false.
     public void SetParent(Transform p, bool worldPositionStays) {
         if (ReferenceEquals(p, parentT) || (p is not null && p.IsChildOf(this))) return;
-        Vector3 pos = position, lossy = lossyScale;
-        Quaternion rot = rotation;
         bool was = gameObject.activeInHierarchy;
         Siblings.Remove(this);
         parentT = p;
         Siblings.Add(this);
-        if (worldPositionStays) {
-            rotation = rot;
-            position = pos;
-            localScale = p is null ? lossy : Divide(lossy, p.lossyScale);
-        }
         if (was != gameObject.activeInHierarchy) gameObject.PropagateActive(!was, true);
     }
 
@@ -77,9 +61,6 @@ public class Transform : Component, IEnumerable {
         list.Remove(this);
         list.Insert(Mathf.Clamp(index, 0, list.Count), this);
     }
-
-    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-    public void SetAsFirstSibling() => SetSiblingIndex(0);
 
     // True for the transform itself too.
     public bool IsChildOf(Transform parent) {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events;
 
 public delegate void UnityAction();
-public delegate void UnityAction<T0>(T0 arg0);
 public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 // Instantiate gives a copied component a fresh event: runtime listeners are not copied, as in Unity.
@@ -14,16 +13,5 @@ public class UnityEvent : UnityEventBase {
     readonly List<UnityAction> calls = new();
 
     public void AddListener(UnityAction call) => calls.Add(call);
-    public void RemoveListener(UnityAction call) => calls.Remove(call);
-    public void RemoveAllListeners() => calls.Clear();
     public void Invoke() { foreach (var call in calls.ToArray()) call(); }
-}
-
-public class UnityEvent<T0> : UnityEventBase {
-    readonly List<UnityAction<T0>> calls = new();
-
-    public void AddListener(UnityAction<T0> call) => calls.Add(call);
-    public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-    public void RemoveAllListeners() => calls.Clear();
-    public void Invoke(T0 arg0) { foreach (var call in calls.ToArray()) call(arg0); }
 }

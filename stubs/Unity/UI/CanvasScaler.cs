@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI;
 
 public class CanvasScaler : UIBehaviour {
-    public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-    public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+    public enum ScaleMode { ScaleWithScreenSize }
+    public enum ScreenMatchMode { MatchWidthOrHeight }
 
     public ScaleMode uiScaleMode { get; set; }
     public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);

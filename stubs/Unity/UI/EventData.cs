@@ -1,22 +1,20 @@
 // Stand-in for Unity's event data (UnityEngine.EventSystems): BaseEventData, AxisEventData, PointerEventData, MoveDirection.
 namespace UnityEngine.EventSystems;
 
-public enum MoveDirection { Left, Up, Right, Down, None }
+public enum MoveDirection { Left, Up, Right, Down }
 
 public class BaseEventData {
     public BaseEventData(EventSystem eventSystem) { }
-    public bool used { get; private set; }
-    public void Use() => used = true;
+    public void Use() { }
 }
 
 public class AxisEventData : BaseEventData {
     public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
     public MoveDirection moveDir { get; set; }
-    public Vector2 moveVector { get; set; }
 }
 
 public class PointerEventData : BaseEventData {
-    public enum InputButton { Left, Right, Middle }
+    public enum InputButton { Left }
 
     public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     public InputButton button { get; set; }

@@ -11,10 +11,7 @@ public class EventSystem : UIBehaviour {
     static readonly List<EventSystem> systems = new List<EventSystem>();
     GameObject selected;
 
-    public static EventSystem current {
-        get => systems.Count > 0 ? systems[0] : null;
-        set { systems.Remove(value); systems.Insert(0, value); }
-    }
+    public static EventSystem current => systems.Count > 0 ? systems[0] : null;
 
     public GameObject currentSelectedGameObject => selected;
 
@@ -38,7 +35,7 @@ public class EventSystem : UIBehaviour {
 
     // Each returns whether a handler received the event.
     public bool Move(MoveDirection direction) {
-        var data = new AxisEventData(this) { moveDir = direction, moveVector = Vector(direction) };
+        var data = new AxisEventData(this) { moveDir = direction };
         return Send<IMoveHandler>(selected, h => h.OnMove(data));
     }
 
@@ -72,14 +69,6 @@ public class EventSystem : UIBehaviour {
         var data = new PointerEventData(this) { scrollDelta = delta, position = Input.mousePosition };
         return SendUp<IScrollHandler>(target, h => h.OnScroll(data));
     }
-
-    static Vector2 Vector(MoveDirection direction) => direction switch {
-        MoveDirection.Left => new Vector2(-1f, 0f),
-        MoveDirection.Right => new Vector2(1f, 0f),
-        MoveDirection.Up => new Vector2(0f, 1f),
-        MoveDirection.Down => new Vector2(0f, -1f),
-        _ => new Vector2(0f, 0f)
-    };
 
     // Every active, enabled handler of T on the object gets the call (ExecuteEvents.Execute).
     static bool Send<T>(GameObject target, Action<T> call) where T : class {

@@ -2,7 +2,7 @@
 namespace UnityEngine.UI;
 
 public class Image : MaskableGraphic {
-    public enum Type { Simple, Sliced, Tiled, Filled }
+    public enum Type { Sliced }
 
     public Sprite sprite { get; set; }
     public Type type { get; set; }
