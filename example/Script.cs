@@ -50,7 +50,7 @@ public static class Script {
             case "hit": {
                 var hit = Host.HeroHit(w[2], int.Parse(w[3]));
                 hit.CriticalHit = w.Contains("crit");
-                hit.NailElement = w.Contains("fire") ? NailElements.Fire : w.Contains("poison") ? NailElements.Poison : NailElements.None;
+                hit.NailElement = Element(w);
                 if (w.Contains("lightning")) hit.ZapDamageTicks = 1;
                 Enemy(w[1]).Hit(hit);
                 break;
@@ -76,7 +76,7 @@ public static class Script {
             case "tick":
                 Enemy(w[1]).ApplyTagDamage(new DamageTag.DamageTagInstance {
                     amount = int.Parse(w[2]), isHeroDamage = true,
-                    nailElements = w.Contains("fire") ? NailElements.Fire : w.Contains("poison") ? NailElements.Poison : NailElements.None,
+                    nailElements = Element(w),
                     specialDamageType = w.Contains("lightning") ? DamageTag.SpecialDamageTypes.Lightning : DamageTag.SpecialDamageTypes.None,
                 });
                 break;
@@ -130,6 +130,9 @@ public static class Script {
 
     static float Number(string text) => float.Parse(text, Invariant);
 
+    static NailElements Element(string[] words) =>
+        words.Contains("fire") ? NailElements.Fire : words.Contains("poison") ? NailElements.Poison : NailElements.None;
+
     static string Option(string[] words, string prefix) => words.FirstOrDefault(x => x.StartsWith(prefix))?[prefix.Length..];
 
     static HealthManager Enemy(string id) =>
@@ -178,10 +181,8 @@ public static class Script {
         var info = type.GetMethods(Any).FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
         if (info == null && args.Length == 0) {
             // No such method: a field or property by that name is read and printed.
+            var (field, property) = Member(type, method);
             var owner = target is Type ? null : target;
-            var field = type.GetField(method, Any);
-            var property = field == null ? type.GetProperty(method, Any) : null;
-            if (field == null && property == null) throw new ArgumentException($"no member {method} on {type.Name}");
             Console.WriteLine($"{method} = {(field != null ? field.GetValue(owner) : property.GetValue(owner))}");
             return;
         }
@@ -197,9 +198,8 @@ public static class Script {
         string name = dot < 0 ? path : path[..dot];
         var type = target as Type ?? target.GetType();
         var owner = target is Type ? null : target;
-        var field = type.GetField(name, Any);
-        var property = field == null ? type.GetProperty(name, Any) : null;
-        var memberType = field?.FieldType ?? property?.PropertyType ?? throw new ArgumentException($"no member {name} on {type.Name}");
+        var (field, property) = Member(type, name);
+        var memberType = field?.FieldType ?? property.PropertyType;
         object value;
         if (dot < 0) value = Parse(text, memberType);
         else {
@@ -209,6 +209,14 @@ public static class Script {
         }
         if (field != null) field.SetValue(owner, value);
         else property.SetValue(owner, value);
+    }
+
+    // A field by that name, else a property.
+    static (FieldInfo, PropertyInfo) Member(Type type, string name) {
+        var field = type.GetField(name, Any);
+        var property = field == null ? type.GetProperty(name, Any) : null;
+        if (field == null && property == null) throw new ArgumentException($"no member {name} on {type.Name}");
+        return (field, property);
     }
 
     static object Parse(string text, Type type) {
