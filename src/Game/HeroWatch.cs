@@ -99,12 +99,12 @@ namespace Stylemeter.Game
 
         public static void Touched(GameObject attack, GlobalEnums.HazardType hazard, int damage)
         {
-            // Only damaging contacts during a dart are recorded, and only plain and explosion
-            // hazards are traced to an enemy.
+            // Only damaging contacts during a dart are recorded, and only enemy and explosion
+            // contacts are traced to an enemy.
             if (!darting || !attack || damage <= 0 || attack.layer == 11) return;
             switch (hazard)
             {
-                case GlobalEnums.HazardType.NON_HAZARD:
+                case GlobalEnums.HazardType.ENEMY:
                 case GlobalEnums.HazardType.EXPLOSION:
                     var hm = EnemyFinder.Owner(attack.transform);
                     // Storing the dart id means a later dart makes this entry stale instead of

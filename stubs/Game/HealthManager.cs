@@ -84,11 +84,7 @@ public class HealthManager : MonoBehaviour {
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void StealCurrency(int stolenGeo, int flingGeo) {
-        // Stands in for the game: the thief takes rosaries from the player, no more than she has.
-        var pd = PlayerData.instance;
-        int purse = pd == null ? 0 : pd.geo;
-        stolenGeo = Math.Clamp(stolenGeo, 0, purse);
-        flingGeo = Math.Clamp(flingGeo, 0, purse - stolenGeo);
-        if (pd != null) pd.geo -= stolenGeo + flingGeo;
+        // Stands in for the game: the stolen rosaries go into her purse; the flung ones are left, no pickups are modelled.
+        if (PlayerData.instance != null) PlayerData.instance.geo += stolenGeo;
     }
 }

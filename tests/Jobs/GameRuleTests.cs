@@ -81,6 +81,23 @@ public class GameRuleTests
         Assert.Equal(paid, awards.Contains("AW MAN"));
     }
 
+    [Fact]
+    public void ADartThroughAnEnemysAttackThenASilkChargeKillPaysThreadTheNeedle()
+    {
+        var damager = Host.Hero.transform.Find("Special Attacks/Silk Charge Damager").gameObject;
+        try
+        {
+            damager.SetActive(true);
+            var (_, awards) = game.Play("enemy d1 Crawlbug 10", "wait 0.1", "hurt d1",
+                "hit d1 \"Special Attacks/Silk Charge Damager\" 10");
+            Assert.Contains("THREAD THE NEEDLE", awards);
+        }
+        finally
+        {
+            damager.SetActive(false);
+        }
+    }
+
     [Theory]
     [InlineData("SHELL_SHARD", true)]
     [InlineData("BENCH", false)]
