@@ -1570,8 +1570,13 @@ namespace Stylemeter.Core
                 enemies.Remove(enemy.Id);
                 return;
             }
-            // Any other death within 0.5 s of our hit is treated as our own live kill.
-            if (record == null || now - record.LastHitAt > 0.5f) return;
+            // Any other death within 0.5 s of our hit is treated as our own live kill. A later one
+            // drops the record so a reused id starts clean.
+            if (record == null || now - record.LastHitAt > 0.5f)
+            {
+                enemies.Remove(enemy.Id);
+                return;
+            }
             var late = record.LastHit;
             late.Killed = true;
             var borrowed = Peek(SourceOf(late.Kind, late.Tool), enemy.IsBoss);

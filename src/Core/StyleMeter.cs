@@ -30,7 +30,7 @@ internal sealed class StyleMeter
     public void Force(int rank, float fill)
     {
         // Clamped to -1 through the last rank. At -1 the fill is zero.
-        Rank = Math.Max(-1, Math.Min(Ranks.Length - 1, rank));
+        SetRank(Math.Max(-1, Math.Min(Ranks.Length - 1, rank)));
         Fill = InCombo ? Math.Max(0f, Math.Min(1f, fill)) * Size : 0f;
     }
 
