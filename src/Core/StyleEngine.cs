@@ -29,19 +29,19 @@ namespace Stylemeter.Core
         /// <summary>
         /// Never while the hero isn't falling; FallTime reads this as zero seconds.
         /// </summary>
-        private float fallingSince = float.NegativeInfinity;
+        private float fallingSince = Never;
         private AirSeries air;
-        private float lastDownHit = float.NegativeInfinity;
+        private float lastDownHit = Never;
         private EnemyInfo lastDownHitEnemy;
         /// <summary>
         /// Starts paired, so a bounce before any down hit is stored as a lone bounce and not taken
         /// as a pogo.
         /// </summary>
         private bool downHitPaired = true;
-        private float lastLoneBounce = float.NegativeInfinity;
-        private float lastSpring = float.NegativeInfinity;
-        private float lastDownDash = float.NegativeInfinity;
-        private float lastWallJump = float.NegativeInfinity;
+        private float lastLoneBounce = Never;
+        private float lastSpring = Never;
+        private float lastDownDash = Never;
+        private float lastWallJump = Never;
 
         public void OnPogoBounce(float now)
         {
@@ -258,7 +258,7 @@ namespace Stylemeter.Core
             GiveFlat(BossBonuses.WinFor(fight.Key));
             if (!fight.Damaged) GiveFlat(Bonuses.FlawlessVictory);
             // RankAtBlow is the rank from before the killing blow's own bonuses.
-            if (fight.RankAtBlow == 7) GiveFlat(Bonuses.Showstopper);
+            if (fight.RankAtBlow == StyleMeter.PeakRank) GiveFlat(Bonuses.Showstopper);
             if (finalBlow.Kind == AttackKind.Tool || finalBlow.Kind == AttackKind.Skill) GiveFlat(Bonuses.Jackpot);
             if (fight.Riposte || (finalBlow.Kind == AttackKind.Skill && finalBlow.Tool == "Parry"))
                 GiveFlat(Bonuses.GreatEnemyFelled);
@@ -292,8 +292,8 @@ namespace Stylemeter.Core
             // All five of needle, pogo, tool, skill and a clash or parry must fall inside the last
             // five seconds and after the previous Medley. So each payout needs a fresh use of all
             // five: after a Medley at t=10, none of the earlier uses counts again.
-            var valid = Math.Max(Now - 5f, medleyAt);
-            if (lastNeedleAt <= valid || lastPogoAt <= valid || lastToolAt <= valid || lastSkillAt <= valid || lastClash <= valid) return;
+            var since = Math.Max(Now - 5f, medleyAt);
+            if (lastNeedleAt <= since || lastPogoAt <= since || lastToolAt <= since || lastSkillAt <= since || lastClash <= since) return;
             medleyAt = Now;
             Give(Bonuses.Medley, Peek(null, vsBoss));
         }
@@ -424,7 +424,7 @@ namespace Stylemeter.Core
             {
                 // Drain waits DrainDelay after the last positive award. At rank 7 it drains every
                 // frame regardless.
-                if (now - lastPointsAt >= Tuning.DrainDelay || Meter.Rank == 7) Meter.Drain(dt);
+                if (now - lastPointsAt >= Tuning.DrainDelay || Meter.Rank == StyleMeter.PeakRank) Meter.Drain(dt);
                 Threads.Recover(dt);
                 TickStreaks();
                 TickSilkReward(dt);
@@ -570,10 +570,10 @@ namespace Stylemeter.Core
             if (hit.SongId > 0)
             {
                 Give(Bonuses.SwanSong, s);
-                songKills.TryGetValue(hit.SongId, out var sv);
-                songKills[hit.SongId] = sv + 1;
+                songKills.TryGetValue(hit.SongId, out var killsSoFar);
+                songKills[hit.SongId] = killsSoFar + 1;
                 // StandingOvation pays once per song id, at its third kill.
-                if (sv + 1 >= 3 && ovationSongs.Add(hit.SongId))
+                if (killsSoFar + 1 >= 3 && ovationSongs.Add(hit.SongId))
                     Give(Bonuses.StandingOvation, Peek(null, hit.Enemy.IsBoss));
             }
             if (species != null && Species.Explosive.Contains(species)) DominoLink(hit.Enemy);
@@ -721,13 +721,13 @@ namespace Stylemeter.Core
         {
             // Read before the kill's bonuses can raise the meter, for Showstopper.
             var rankBefore = Meter.Rank;
-            var parry = !late && Now - lastClash <= 1f;
+            var riposte = !late && Now - lastClash <= 1f;
             var type = KillType(hit, late);
             Give(type, s);
             // Late kills skip what depends on the hero's state at the moment of death.
             if (!late)
             {
-                StateKill(hit, s, record, type, parry);
+                StateKill(hit, s, record, type, riposte);
                 TrickKill(hit, s);
             }
             ElementKill(hit, record, s, late);
@@ -740,7 +740,7 @@ namespace Stylemeter.Core
             ExplosionKill(hit);
             LightningKill(hit);
             if (!late) AirKill(s);
-            BossKill(hit, rankBefore, parry);
+            BossKill(hit, rankBefore, riposte);
             // The record is dropped on death so a reused id starts clean.
             enemies.Remove(hit.Enemy.Id);
         }
@@ -749,9 +749,9 @@ namespace Stylemeter.Core
         {
             if (type == Bonuses.Uppercut || type == Bonuses.Shoryuken)
                 if (Random() < 0.05f) Give(Bonuses.Toasty, s);
-            var air = !Hero.OnGround;
-            if (air && hit.Kind != AttackKind.NeedleDown) Give(Bonuses.Airshot, s);
-            if (air && (hit.Kind == AttackKind.NeedleSide || hit.Kind == AttackKind.NeedleUp) && Hero.VelocityY < -.5f)
+            var airborne = !Hero.OnGround;
+            if (airborne && hit.Kind != AttackKind.NeedleDown) Give(Bonuses.Airshot, s);
+            if (airborne && (hit.Kind == AttackKind.NeedleSide || hit.Kind == AttackKind.NeedleUp) && Hero.VelocityY < -.5f)
                 Give(Bonuses.CriticalHit, s);
             // A one-shot from full health on an enemy with at least 40 max HP.
             if (hit.Enemy.MaxHp >= 40 && hit.HpBefore >= hit.Enemy.MaxHp) Give(Bonuses.CleanCut, s);
@@ -765,7 +765,7 @@ namespace Stylemeter.Core
             if (Now - lastSpring <= 1f) Give(Bonuses.Springboard, s);
             if (Now - lastDownDash <= 0.5f) Give(Bonuses.DiveBomb, s);
             if (Now - lastWallJump <= 0.5f) Give(Bonuses.OffTheWall, s);
-            if (air && this.air != null && this.air.DoubleJumped) Give(Bonuses.SecondWind, s);
+            if (airborne && air != null && air.DoubleJumped) Give(Bonuses.SecondWind, s);
             DrifterKill(s);
             if (record.PinHits >= 3) Give(Bonuses.Pincushion, s);
             if (hit.Kind == AttackKind.Tool && hit.Tool == "Straight Pin" && hit.Distance >= 12f)
@@ -953,12 +953,12 @@ namespace Stylemeter.Core
         public void OnParry(float now, EnemyInfo enemy)
         {
             Now = now;
-            var boss = enemy != null && enemy.IsBoss;
-            Give(boss ? Bonuses.NeedleAndThread : Bonuses.Parry, Begin(null, boss));
+            var vsBoss = enemy != null && enemy.IsBoss;
+            Give(vsBoss ? Bonuses.NeedleAndThread : Bonuses.Parry, Begin(null, vsBoss));
             // A parry sets lastClash but not lastClashEnemy. So it counts for Medley, SetPiece,
             // Riposte and the Wombo, but not for Counterpoint.
             lastClash = now;
-            Medley(boss);
+            Medley(vsBoss);
         }
 
         private bool gliding;
@@ -1210,7 +1210,7 @@ namespace Stylemeter.Core
 
         private void TickSilkReward(float dt)
         {
-            if (!Settings.IsSilkRewardOn || Meter.Rank != 7 || Meter.Fill <= 0)
+            if (!Settings.IsSilkRewardOn || Meter.Rank != StyleMeter.PeakRank || Meter.Fill <= 0)
             {
                 silksongHeld = 0;
                 return;
@@ -1261,7 +1261,7 @@ namespace Stylemeter.Core
                 ResetComboTools();
             }
             if (to < 0) { comboEndedAt = Now; silksongSince = Never; return; }
-            if (to < 7) silksongSince = Never;
+            if (to < StyleMeter.PeakRank) silksongSince = Never;
             else if (from < to) silksongSince = Now;
             if (to <= from) return;
             if (to == 4)
@@ -1272,7 +1272,7 @@ namespace Stylemeter.Core
                 if (!againstAllOdds && Hero.Crest == "Cursed") { againstAllOdds = true; Queue(Bonuses.AgainstAllOdds); }
                 if (!glassCannon && Hero.BarbedBracelet) { glassCannon = true; Queue(Bonuses.GlassCannon); }
             }
-            if (to == 7 && !noStrings && bindsThisCombo == 0)
+            if (to == StyleMeter.PeakRank && !noStrings && bindsThisCombo == 0)
             {
                 noStrings = true;
                 Queue(Bonuses.NoStringsAttached);
@@ -1577,10 +1577,10 @@ namespace Stylemeter.Core
                 enemies.Remove(enemy.Id);
                 return;
             }
-            var late = record.LastHit;
-            late.Killed = true;
-            var borrowed = Peek(SourceOf(late.Kind, late.Tool), enemy.IsBoss);
-            Kill(late, borrowed, record, late: false);
+            var lastHit = record.LastHit;
+            lastHit.Killed = true;
+            var borrowed = Peek(SourceOf(lastHit.Kind, lastHit.Tool), enemy.IsBoss);
+            Kill(lastHit, borrowed, record, late: false);
             Wear(borrowed, .5f);
         }
 

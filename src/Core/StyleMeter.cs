@@ -9,8 +9,8 @@ namespace Stylemeter.Core;
 /// </summary>
 internal sealed class StyleMeter
 {
-    private const int BossTopRankFrom = 4;
-    private const int PeakRank = 7;
+    private const int TopRankFrom = 4;
+    internal const int PeakRank = 7;
 
     /// <summary>Fill within the current rank: points raised above the rank's base.</summary>
     public float Fill { get; private set; }
@@ -73,7 +73,7 @@ internal sealed class StyleMeter
             return;
         }
         // Ranks from 4 up drain faster by TopDrainScale, and rank 7 also by PeakDrainScale.
-        var topScale = Rank >= BossTopRankFrom ? TopDrainScale : 1f;
+        var topScale = Rank >= TopRankFrom ? TopDrainScale : 1f;
         var peakScale = Rank == PeakRank ? PeakDrainScale : 1f;
         Remove(Ranks[Rank].Drain * DrainScale * topScale * peakScale * dt);
     }
