@@ -60,8 +60,7 @@ namespace Stylemeter.Game.Hud
                 // the drops below the blade.
                 BloodGlow = Glow(bloody, new Color32(0xd6, 0x22, 0x34, 0xff), 1.7f);
             }
-            // GlowPad is also the spoke count, so the rays have twelve spokes.
-            Rays = MakeRays(256, GlowPad);
+            Rays = MakeRays(256, 12);
             if (rapier)
             {
                 // Every Glow call overwrites GlowMargin, so it ends up holding the margin of the
@@ -183,8 +182,8 @@ namespace Stylemeter.Game.Hud
             var across = Mathf.Abs(x - 8f);
             // The swell is zero below row 54 and grows to about 3 at the top row, so the thread is
             // about 5.5 wide there, within the 8 pixels either side.
-            var reach = 3.3f * Square(Mathf.Clamp01(1f - (64f - y) / 10f));
-            var width = 2.2f + 0.3f * (y - 6f) / 58f + reach;
+            var swell = 3.3f * Square(Mathf.Clamp01(1f - (64f - y) / 10f));
+            var width = 2.2f + 0.3f * (y - 6f) / 58f + swell;
             var thread = y > 6f ? Mathf.Clamp01(width - across + 0.5f) : 0f;
             var pear = Mathf.Clamp01(3.6f - Mathf.Sqrt(across * across + (y - 6f) * (y - 6f)) + 0.5f);
             return Mathf.Max(thread, pear);
@@ -235,8 +234,8 @@ namespace Stylemeter.Game.Hud
                     Color original = p;
                     // These are the usual luma weights. Pixels under 0.2, the dark ink, keep their
                     // colour.
-                    var coverage = original.r * 0.3f + original.g * 0.59f + original.b * 0.11f;
-                    if (coverage < 0.2f)
+                    var luma = original.r * 0.3f + original.g * 0.59f + original.b * 0.11f;
+                    if (luma < 0.2f)
                     {
                         continue;
                     }
@@ -252,9 +251,9 @@ namespace Stylemeter.Game.Hud
                     var wanted = Mathf.Max(along, fleck);
                     // Mid tones run from dark to body. The brightest tenth goes at most halfway
                     // from body to bright, so highlights stay red.
-                    var cut = coverage > 0.9f
-                        ? Color.Lerp(body, bright, (coverage - 0.9f) / 0.1f * 0.5f)
-                        : Color.Lerp(dark, body, coverage / 0.9f);
+                    var cut = luma > 0.9f
+                        ? Color.Lerp(body, bright, (luma - 0.9f) / 0.1f * 0.5f)
+                        : Color.Lerp(dark, body, luma / 0.9f);
                     var mixed = Color.Lerp(original, cut, wanted);
                     // The alpha is kept, so before the drops the outline matches the needle.
                     result[i] = new Color32((byte)(mixed.r * 255f), (byte)(mixed.g * 255f), (byte)(mixed.b * 255f), p.a);
@@ -300,15 +299,15 @@ namespace Stylemeter.Game.Hud
             {
                 return;
             }
-            // sheet is the row of the head's centre. With radius 11, the head's bottom lands
+            // headRow is the row of the head's centre. With radius 11, the head's bottom lands
             // length rows below tip.
-            var sheet = tip - length + 11f;
+            var headRow = tip - length + 11f;
             // The extra rows leave room for the head's soft edge. Max keeps the loop inside the
             // texture, so a drop longer than the space below is cut off.
             for (var row = Mathf.Max(0, tip - length - 4); row < tip; row++)
             {
                 // The thread widens toward the head.
-                var off = Mathf.Clamp01((tip - row) / Mathf.Max(1f, tip - sheet));
+                var off = Mathf.Clamp01((tip - row) / Mathf.Max(1f, tip - headRow));
                 var width = Mathf.Lerp(3.0f, 9.35f, off * off);
                 // Sixteen columns either side cover the head's radius of 11 plus its soft edge.
                 for (var dx = -16; dx <= 16; dx++)
@@ -320,9 +319,9 @@ namespace Stylemeter.Game.Hud
                     }
                     // d is a signed distance, negative inside. Between the head's centre and the
                     // tip the thread counts too; below the centre only the head does.
-                    var beside = row >= sheet ? Mathf.Abs(dx) - width : 99f;
-                    var mouth = Mathf.Sqrt(dx * dx + (row - sheet) * (row - sheet)) - 11f;
-                    var d = Mathf.Min(beside, mouth);
+                    var beside = row >= headRow ? Mathf.Abs(dx) - width : 99f;
+                    var fromHead = Mathf.Sqrt(dx * dx + (row - headRow) * (row - headRow)) - 11f;
+                    var d = Mathf.Min(beside, fromHead);
                     if (d >= 1f)
                     {
                         continue;
@@ -333,17 +332,16 @@ namespace Stylemeter.Game.Hud
                     var depth = Mathf.Clamp01((tip - row) / (float)length);
                     var top = Color.Lerp(maroon, crimson, 0.35f + 0.65f * depth);
                     // A catch of light up and left of the head.
-                    var catch_ = Mathf.Sqrt((dx + 4f) * (dx + 4f) + (row - sheet - 3f) * (row - sheet - 3f));
-                    if (catch_ < 3f)
+                    var fromCatch = Mathf.Sqrt((dx + 4f) * (dx + 4f) + (row - headRow - 3f) * (row - headRow - 3f));
+                    if (fromCatch < 3f)
                     {
-                        top = Color.Lerp(top, pink, (1f - catch_ / 3f) * 0.8f);
+                        top = Color.Lerp(top, pink, (1f - fromCatch / 3f) * 0.8f);
                     }
                     // The rim: black within 3.5 pixels of the edge.
                     var ring = d > -3.5f;
                     var colour = ring ? Color.black : top;
                     // Laid over whatever is already there.
-                    var p = px[row * w + xx];
-                    Color from = p;
+                    Color from = px[row * w + xx];
                     // This is "over" with straight alpha. Colours are weighted by alpha and
                     // divided back by the result, so a drop on a clear pixel keeps its own colour.
                     var a = reach + from.a * (1f - reach);
@@ -373,7 +371,7 @@ namespace Stylemeter.Game.Hud
         {
             // Overflow wraps, since C# is unchecked by default. Only 16 bits are kept, so the
             // result runs 0 to 1 in steps of 1/65535, the same pair always giving the same value.
-            var h = (x * 374761393 + y * 668265263) | 0;
+            var h = x * 374761393 + y * 668265263;
             h = (h ^ (h >> 13)) * 1274126177;
             return ((h ^ (h >> 16)) & 0xffff) / 65535f;
         }
@@ -505,10 +503,9 @@ namespace Stylemeter.Game.Hud
         private static Sprite Glow(Texture2D art, Color32 tint, float strength)
         {
             var src = art.GetPixels32();
-            // Integer division drops up to three columns at the right and rows at the top. The 4
-            // here must match GlowDown, which GlowMargin uses.
-            var outW = art.width / 4;
-            var outH = art.height / 4;
+            // Integer division drops up to three columns at the right and rows at the top.
+            var outW = art.width / GlowDown;
+            var outH = art.height / GlowDown;
             var gw = outW + GlowPad * 2;
             var gh = outH + GlowPad * 2;
             var coverage = new float[gw * gh];
@@ -519,17 +516,17 @@ namespace Stylemeter.Game.Hud
                     // Averaged, not sampled: taking one corner of each block
                     // would lose thin lines when we shrink it.
                     var a = 0;
-                    for (var dy = 0; dy < 4; dy++)
+                    for (var dy = 0; dy < GlowDown; dy++)
                     {
-                        var rowIn = ((y * 4 + dy) * art.width);
-                        for (var dx = 0; dx < 4; dx++)
+                        var rowIn = (y * GlowDown + dy) * art.width;
+                        for (var dx = 0; dx < GlowDown; dx++)
                         {
-                            a += src[rowIn + x * 4 + dx].a;
+                            a += src[rowIn + x * GlowDown + dx].a;
                         }
                     }
                     // This is the mean alpha of the 4 by 4 block, from 0 to 1, written inside the
                     // padding border, which stays zero until blurred.
-                    coverage[(y + GlowPad) * gw + x + GlowPad] = a / (16f * 255f);
+                    coverage[(y + GlowPad) * gw + x + GlowPad] = a / (GlowDown * GlowDown * 255f);
                 }
             }
 

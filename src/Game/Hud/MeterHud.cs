@@ -95,7 +95,7 @@ namespace Stylemeter.Game.Hud
         private const int BloodyRank = 6;
         private static readonly string[] Tiers = { "D", "C", "B", "A", "S", "SS", "SSS", "" };
         private static readonly Color[] FeedColors = { Cream, Hex(0xE6C477), Hex(0xF7A1B4), Hex(0xFF4D5A), Hex(0xFFE08A) };
-        private static readonly Color Count = Hex(0xD8B46A);
+        private static readonly Color CountColor = Hex(0xD8B46A);
         private static readonly Color DivineTop = Hex(0xFFF6DE);
         private static readonly Color DivineBottom = Hex(0xE2A93C);
         private static readonly Color GlintGold = Hex(0xFFEAA8);
@@ -231,7 +231,7 @@ namespace Stylemeter.Game.Hud
                     Image run = Own(InFront("Blood run", HudArt.BloodRun, origins[i],
                         new Vector2(thickness, 0f)));
                     run.type = Image.Type.Sliced;
-                    run.pixelsPerUnitMultiplier = MetaSize / thickness;
+                    run.pixelsPerUnitMultiplier = 16f / thickness;
                     run.rectTransform.pivot = new Vector2(0.5f, 1f);
                     run.color = Color.Lerp(Blood, BloodBright, Random.Range(0.25f, 0.7f));
                     runs[i] = run;
@@ -373,17 +373,17 @@ namespace Stylemeter.Game.Hud
                 // With the plane 1000 tall and moved 500 across the cut, one of its long edges
                 // runs exactly through the cut point. The sign of side picks which half it keeps.
                 Vector2 offset = (Vector2)(Turn * new Vector3(0f, 500f * side, 0f));
-                Place(plane, centre, centre, offset, new Vector2(2400f, PieceGravity));
+                Place(plane, centre, centre, offset, new Vector2(2400f, 1000f));
                 plane.localRotation = Turn;
                 plane.gameObject.AddComponent<Image>().raycastTarget = false;
                 plane.gameObject.AddComponent<Mask>().showMaskGraphic = false;
 
                 RectTransform copy = Copy(template, plane, name);
-                Quaternion keepApart = Quaternion.Inverse(Turn);
+                Quaternion turnBack = Quaternion.Inverse(Turn);
                 // The inverse turn and the negated offset cancel the holder's and the plane's
                 // placement, so the copy's letters land exactly where the live word's are.
-                Place(copy, centre, centre, (Vector2)(keepApart * -(Vector3)(SilksongMiddle + offset)), template.sizeDelta);
-                copy.localRotation = keepApart;
+                Place(copy, centre, centre, (Vector2)(turnBack * -(Vector3)(SilksongMiddle + offset)), template.sizeDelta);
+                copy.localRotation = turnBack;
                 return holder;
             }
 
@@ -476,8 +476,8 @@ namespace Stylemeter.Game.Hud
                 float spill = Mathf.Lerp(0.35f, 1f, 1f - Square(1f - Mathf.Clamp01(t / 0.12f)));
                 splash.rectTransform.localScale = new Vector3(spill, spill, 1f);
                 // Held at full for 0.3 s, then fading linearly to nothing at 0.9 s.
-                float glow = t < Hold ? 1f : Mathf.Clamp01(1f - (t - Hold) / (Life - Hold));
-                splash.color = WithAlpha(Blood, 0.8f * glow);
+                float strength = t < Hold ? 1f : Mathf.Clamp01(1f - (t - Hold) / (Life - Hold));
+                splash.color = WithAlpha(Blood, 0.8f * strength);
 
                 for (int i = 0; i < DropCount; i++)
                 {
@@ -616,11 +616,11 @@ namespace Stylemeter.Game.Hud
             if (!atlas || !font.material || SystemInfo.copyTextureSupport == CopyTextureSupport.None) return font;
             try
             {
-                // For a 512×512 atlas: left = ceil(512 × 0.15) = 77 and among = 512, giving a
+                // For a 512×512 atlas: left = ceil(512 × 0.15) = 77 and bottom = 512, giving a
                 // 666×1536 padded atlas.
                 int left = Mathf.CeilToInt(atlas.width * borderX);
-                int among = Mathf.CeilToInt(atlas.height * borderY);
-                int width = atlas.width + left * 2, height = atlas.height + among * 2;
+                int bottom = Mathf.CeilToInt(atlas.height * borderY);
+                int width = atlas.width + left * 2, height = atlas.height + bottom * 2;
 
                 Texture2D padded = new Texture2D(width, height, atlas.format, false);
                 padded.name = atlas.name + " +border";
@@ -633,7 +633,7 @@ namespace Stylemeter.Game.Hud
                 // the GPU texture.
                 padded.Apply(false, true);
                 // Same format on both sides, and the copy lands offset by the border.
-                Graphics.CopyTexture(atlas, 0, 0, 0, 0, atlas.width, atlas.height, padded, 0, 0, left, among);
+                Graphics.CopyTexture(atlas, 0, 0, 0, 0, atlas.width, atlas.height, padded, 0, 0, left, bottom);
 
                 Material material = new Material(font.material);
                 material.name = font.material.name + " +border";
@@ -654,7 +654,7 @@ namespace Stylemeter.Game.Hud
                 foreach (var glyph in copy.characterDictionary.Values)
                 {
                     glyph.x += left;
-                    glyph.y += among;
+                    glyph.y += bottom;
                 }
                 return copy;
             }
@@ -712,7 +712,7 @@ namespace Stylemeter.Game.Hud
             wordGroup = word.gameObject.AddComponent<CanvasGroup>();
 
             raysHolder = Node("Silksong rays", word);
-            Place(raysHolder, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0f, 17.68f), Vector2.zero);
+            Place(raysHolder, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), SilksongMiddle, Vector2.zero);
             raysHolder.localScale = new Vector3(1f, 0.34f, 1f);
             rays = Picture("Rays", raysHolder, HudArt.Rays);
             Place(rays.rectTransform, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), Vector2.zero, new Vector2(560f, 560f));
@@ -815,7 +815,7 @@ namespace Stylemeter.Game.Hud
 
         private static void SetFill(int rank, float fill, float now)
         {
-            bool full = rank == 7;
+            bool full = rank == StyleMeter.PeakRank;
             // The lit part runs from 10% of the bar at fill 0+ to 99% at fill 1. At fill 0.5 that
             // is 0.1 + 0.445 = 0.545, a tip at 196.2 px. At the top rank it is never shorter than
             // 0.27, or 97.2 px.
@@ -843,7 +843,7 @@ namespace Stylemeter.Game.Hud
         private static void Animate(int rank, float now)
         {
             float sinceUp = now - rankUpAt;
-            float kick = rank == 7 ? 0.35f : 0.25f;
+            float kick = rank == StyleMeter.PeakRank ? 0.35f : 0.25f;
             // A rise swells the word to 1.25 (1.35 at the top rank), easing back to 1 over 0.3 s.
             float scale = sinceUp < 0.3f ? 1f + kick * Square(1f - sinceUp / 0.3f) : 1f;
             word.localScale = new Vector3(scale, scale, 1f);
@@ -861,7 +861,7 @@ namespace Stylemeter.Game.Hud
 
             // At the top rank the word's colours are written per vertex by Shine, so no red flush
             // is applied here.
-            if (rank == 7) return;
+            if (rank == StyleMeter.PeakRank) return;
             float red = sinceHit < 0.25f ? 1f - sinceHit / 0.25f : 0f;
             rest.color = Color.Lerp(colour, new Color(1f, 0.23f, 0.23f), red);
         }
@@ -1056,7 +1056,7 @@ namespace Stylemeter.Game.Hud
         private static string FeedText(FeedLine line)
         {
             string times = line.Count > 1
-                ? " <size=80%><color=#" + HexOf(Count, 1f) + ">x" + line.Count + "</color></size>"
+                ? " <size=80%><color=#" + HexOf(CountColor, 1f) + ">x" + line.Count + "</color></size>"
                 : "";
             // For example, "+ name x3" with the plus in the weight's colour at 75% alpha.
             return "<color=#" + HexOf(FeedColor(line.Weight), 0.75f) + ">+</color> " + line.Name + times;
@@ -1070,7 +1070,7 @@ namespace Stylemeter.Game.Hud
             // and from the top rank for SlashedFor.
             if (to >= from) return;
             if (from == BloodyRank) { Moments.Add(new BloodRunOff(now)); wordHiddenUntil = now + 0.3f; return; }
-            if (from == 7) { Moments.Add(new SlashCut(now)); wordHiddenUntil = now + SlashedFor; }
+            if (from == StyleMeter.PeakRank) { Moments.Add(new SlashCut(now)); wordHiddenUntil = now + SlashedFor; }
         }
 
         private static void EnterRank(int from, int to, float now)
@@ -1079,8 +1079,8 @@ namespace Stylemeter.Game.Hud
             if (from < 0 || to == from) return;
             // Entering the bloody rank from the top rank waits SlashedFor, so the splash starts
             // after the cut has hidden the word.
-            if (to == BloodyRank) { Moments.Add(new BloodSplash(now, from == 7 ? SlashedFor : 0f)); return; }
-            if (to == 7) { radianceAt = now; Moments.Add(new Burst(now)); }
+            if (to == BloodyRank) { Moments.Add(new BloodSplash(now, from == StyleMeter.PeakRank ? SlashedFor : 0f)); return; }
+            if (to == StyleMeter.PeakRank) { radianceAt = now; Moments.Add(new Burst(now)); }
         }
 
         private static readonly System.Collections.Generic.List<Moment> Moments = new System.Collections.Generic.List<Moment>();
@@ -1135,7 +1135,7 @@ namespace Stylemeter.Game.Hud
 
         private static void SetRank(int rank)
         {
-            bool divine = rank == 7;
+            bool divine = rank == StyleMeter.PeakRank;
             // At the top rank the whole name is the word; below it the tier letters are drawn
             // larger and the rest of the name follows them.
             string title = rank >= 0 ? Tuning.Ranks[rank].Name : "";
@@ -1188,7 +1188,7 @@ namespace Stylemeter.Game.Hud
 
             if (divine)
             {
-                Place(aura.rectTransform, centre, centre, new Vector2(0f, 17.68f), new Vector2(restWidth + 170f, 135.2f));
+                Place(aura.rectTransform, centre, centre, SilksongMiddle, new Vector2(restWidth + 170f, 135.2f));
                 rays.rectTransform.sizeDelta = new Vector2(restWidth + 300f, restWidth + 300f);
                 rest.ForceMeshUpdate(); // so the glint has this word's glyphs to work over
             }
@@ -1218,8 +1218,8 @@ namespace Stylemeter.Game.Hud
             switch (initialStyle)
             {
                 case 0:
-                    Color count = RankColors[rank];
-                    prefix.colorGradient = Gradient(Mix(count, Color.white, 0.7f), Mix(count, Color.black, 0.4f));
+                    Color rankColor = RankColors[rank];
+                    prefix.colorGradient = Gradient(Mix(rankColor, Color.white, 0.7f), Mix(rankColor, Color.black, 0.4f));
                     Outline(prefix, Color.black, 0f);
                     Underlay(prefix, new Color(1f, 0.8f, 0.45f, 0.55f), initialGlow);
                     break;
@@ -1258,7 +1258,7 @@ namespace Stylemeter.Game.Hud
         private static void Halo(float now, float pulse)
         {
             float radiant = Radiance(now);
-            aura.color = WithAlpha(DivineGlow, Mathf.Min(1f, SlashedFor * pulse * (1f + 1.2f * radiant)));
+            aura.color = WithAlpha(DivineGlow, Mathf.Min(1f, 0.36f * pulse * (1f + 1.2f * radiant)));
             rays.color = WithAlpha(DivineGlow, 0.22f * pulse * (1f + 2f * radiant));
             float swell = 1f + 0.06f * Mathf.Sin(now * 1.6f);
             rays.rectTransform.localScale = new Vector3(swell, swell, 1f);
