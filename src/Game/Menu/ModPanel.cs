@@ -109,24 +109,24 @@ internal sealed class ModPanel : MonoBehaviour, IScrollHandler
     /// <summary>Builds and lays out the panel.</summary>
     private static ModPanel Create(MenuScreen screen)
     {
-        GameObject path = new("Stylemeter Panel", typeof(RectTransform));
+        GameObject root = new("Stylemeter Panel", typeof(RectTransform));
         // The panel is built once and kept across scene loads.
-        DontDestroyOnLoad(path);
+        DontDestroyOnLoad(root);
 
-        Canvas canvas = path.AddComponent<Canvas>();
+        Canvas canvas = root.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceOverlay;
         // Drawn above the game's own menu canvases.
         canvas.sortingOrder = 1000;
 
-        CanvasScaler scaler = path.AddComponent<CanvasScaler>();
+        CanvasScaler scaler = root.AddComponent<CanvasScaler>();
         scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
         scaler.referenceResolution = new Vector2(1920, 1080);
         // Scales by height alone against 1080, so the 900-high panel keeps the same share of the
         // screen at any aspect ratio.
         scaler.matchWidthOrHeight = 1;
-        path.AddComponent<GraphicRaycaster>();
+        root.AddComponent<GraphicRaycaster>();
 
-        ModPanel panel = path.AddComponent<ModPanel>();
+        ModPanel panel = root.AddComponent<ModPanel>();
 
         try
         {
@@ -135,12 +135,12 @@ internal sealed class ModPanel : MonoBehaviour, IScrollHandler
         catch
         {
             // A half-built panel must not be cached as though it were whole.
-            Destroy(path);
+            Destroy(root);
             throw;
         }
 
         // Stays hidden until Show activates it.
-        path.SetActive(false);
+        root.SetActive(false);
         return panel;
     }
 
@@ -723,14 +723,14 @@ internal sealed class ModPanel : MonoBehaviour, IScrollHandler
         }
 
         // Section headers stand out in gold; a bonus that is off is dimmed.
-        Color type = row.Kind switch
+        Color labelColor = row.Kind switch
         {
             RowKind.Section => PanelArt.Gold,
             _ => row.Kind == RowKind.Bonus && !Settings.IsEnabled(row.Bonus.Name) ? PanelArt.Dim : PanelArt.Ink,
         };
 
         // The focused row's label is lightened 35% toward white, whatever its colour.
-        row.Label.color = isFocused ? Color.Lerp(type, Color.white, 0.35f) : type;
+        row.Label.color = isFocused ? Color.Lerp(labelColor, Color.white, 0.35f) : labelColor;
     }
 
     /// <summary>
@@ -821,7 +821,7 @@ internal sealed class ModPanel : MonoBehaviour, IScrollHandler
     }
 
     private static Color Faded(Color color, bool isActive) =>
-        new(color.r, color.g, color.b, isActive ? 1f : MultiplierStep);
+        new(color.r, color.g, color.b, isActive ? 1f : 0.25f);
 
     /// <summary>Builds the whole panel in code.</summary>
     private void Build(MenuScreen optionsScreen)

@@ -21,7 +21,7 @@ namespace Stylemeter.Game.Menu
         /// </summary>
         private static readonly FieldInfo EntriesField = AccessTools.Field(typeof(MenuButtonList), "entries");
         private static readonly System.Type EntryType = AccessTools.Inner(typeof(MenuButtonList), "Entry");
-        private static readonly FieldInfo EntrySelectable = EntryType == null
+        private static readonly FieldInfo EntrySelectableField = EntryType == null
             ? null
             : AccessTools.Field(EntryType, "selectable");
 
@@ -47,7 +47,7 @@ namespace Stylemeter.Game.Menu
 
             MenuButtonList list = screen.GetComponent<MenuButtonList>();
             Transform source = screen.transform.Find(SourcePath);
-            if (!list || !source || EntriesField == null || EntrySelectable == null)
+            if (!list || !source || EntriesField == null || EntrySelectableField == null)
             {
                 Plugin.Log.LogWarning("Stylemeter: the Options menu changed shape, the Stylemeter button is not added");
                 return;
@@ -85,14 +85,14 @@ namespace Stylemeter.Game.Menu
         {
             // The true argument allows a non-public parameterless constructor.
             object entry = Activator.CreateInstance(EntryType, true);
-            EntrySelectable.SetValue(entry, selectable);
+            EntrySelectableField.SetValue(entry, selectable);
 
             Array current = (Array)EntriesField.GetValue(list);
             int position = current.Length; // If there is no Back button, it stays last.
             // Null entries and destroyed selectables are skipped. The first row named
             // BackButtonName wins.
             for (int index = 0; index < current.Length; index++)
-                if (EntrySelectable.GetValue(current.GetValue(index)) is Selectable existing
+                if (EntrySelectableField.GetValue(current.GetValue(index)) is Selectable existing
                     && existing)
                     if (existing.name == BackButtonName) { position = index; break; }
 
