@@ -22,7 +22,7 @@ namespace Stylemeter.Game {
             var at = attack.transform.position;
             HealthManager byName = null, nearest = null;
             int best = 0; var bestDist = float.MaxValue;
-            var nearFell = NearbyDistance * NearbyDistance;
+            var nearestDist = NearbyDistance * NearbyDistance;
 
             foreach (var hm in HealthManager.EnumerateActiveEnemies()) {
                 if (!hm) continue;
@@ -35,7 +35,7 @@ namespace Stylemeter.Game {
                 }
 
                 // Distances are squared, so only enemies within 10 units count as nearest.
-                if (dist < nearFell) { nearest = hm; nearFell = dist; }
+                if (dist < nearestDist) { nearest = hm; nearestDist = dist; }
             }
 
             // A single shared word is not enough. Null when fewer than two words match and no

@@ -61,15 +61,15 @@ namespace Stylemeter.Game
         {
             // The count starts at 4. Each equipped Red or Skill tool adds one, and the harpoon
             // dash adds one more. Two such tools plus the dash give 7.
-            int flat = 4;
+            int count = 4;
             foreach (var tool in ToolItemManager.GetAllTools())
             {
                 if (tool && tool.IsEquipped && (tool.Type == ToolItemType.Red || tool.Type == ToolItemType.Skill))
-                    flat++;
+                    count++;
             }
             var pd = PlayerData.instance;
-            if (pd != null && pd.hasHarpoonDash) flat++;
-            return flat;
+            if (pd != null && pd.hasHarpoonDash) count++;
+            return count;
         }
 
         /// <summary>Equipped attack tools by name, for waking bosses.</summary>

@@ -17,20 +17,20 @@ namespace Stylemeter.Game
             // Hits not from the hero leave every flag false.
             if (!hit.IsHeroDamage) return ctx;
 
-            var target = hit.GetActualDirection(hm.transform);
-            var cardinal = DirectionUtils.GetCardinalDirection(target);
+            var direction = hit.GetActualDirection(hm.transform);
+            var cardinal = DirectionUtils.GetCardinalDirection(direction);
             // This mask clears only the flag with value 4. Comparing the block check with and
             // without that flag shows whether the flag alone got the hit through.
-            const SpecialTypes hitOnly = unchecked((SpecialTypes)~4);
+            const SpecialTypes withoutFlag = unchecked((SpecialTypes)~4);
 
             if (hm.IsInvincible)
             {
                 bool blocked = hm.IsBlockingByDirection(cardinal, hit.AttackType, hit.SpecialType);
-                bool touched = hm.IsBlockingByDirection(cardinal, hit.AttackType, hit.SpecialType & hitOnly);
-                ctx.Pierced = touched && !blocked;
+                bool blockedWithoutFlag = hm.IsBlockingByDirection(cardinal, hit.AttackType, hit.SpecialType & withoutFlag);
+                ctx.Pierced = blockedWithoutFlag && !blocked;
                 // Flanked needs directional invincibility and a hit that is not blocked even
                 // without the flag.
-                ctx.Flanked = hm.InvincibleFromDirection != 0 && !touched;
+                ctx.Flanked = hm.InvincibleFromDirection != 0 && !blockedWithoutFlag;
             }
 
             // Only cardinals 0 and 2 are checked. For 0 a backstab means the foe faces right, and

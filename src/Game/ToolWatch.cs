@@ -30,14 +30,14 @@ namespace Stylemeter.Game
         /// </summary>
         public static bool OnReturnLeg(GameObject source)
         {
-            var b = source ? source.GetComponentInParent<ToolBoomerang>() : null;
-            if (!b) return false;
+            var boomerang = source ? source.GetComponentInParent<ToolBoomerang>() : null;
+            if (!boomerang) return false;
             // The state is read by reflection and compared by its name as text.
-            string state = Traverse.Create(b).Field("currentState")
+            string state = Traverse.Create(boomerang).Field("currentState")
                 .GetValue()?.ToString();
             if (state == "Translating")
-                return BoomerangElapsed(b) / BoomerangDuration(b) >= BoomerangReturnPoint(b);
-            return state == "Body" && !BoomerangNailHit(b);
+                return BoomerangElapsed(boomerang) / BoomerangDuration(boomerang) >= BoomerangReturnPoint(boomerang);
+            return state == "Body" && !BoomerangNailHit(boomerang);
         }
 
         // ---- ring trick shots ----------------------------------------------
